@@ -104,6 +104,7 @@ public class LevelManager : MonoBehaviour {
         currentWorldSpeed = initialWorldScrollSpeed;
 
         pickupManager.Restart();
+        effectsManager.Restart();
 
         foreach (SceneryLayer l in scenery)
         {
