@@ -26,6 +26,8 @@ namespace UnityEngine
         // Empties the world and sets the clock back, as a fresh start of the program.
         public static void Reset()
         {
+            foreach (GameObject go in objects)
+                go.destroyed = true;
             objects.Clear();
             later.Clear();
             touching.Clear();
