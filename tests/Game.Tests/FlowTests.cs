@@ -114,6 +114,7 @@ public class FlowTests : GameTest
         Scenes.Run(2.1f);
         Assert.False(Player.isInvincible);
         Assert.True(Game.offScreenDeath);
+        Assert.Equal(Color.clear, Game.continueMenu.screenFade.GetComponent<UnityEngine.UI.Image>().color);
 
         // An ad continues once a run.
         Fall();
@@ -127,6 +128,7 @@ public class FlowTests : GameTest
         Scenes.Run(3f);
         Fall();
         Scenes.Run(10.5f);
+        Assert.Equal(Color.black, Game.continueMenu.screenFade.GetComponent<UnityEngine.UI.Image>().color);
         Assert.Equal("0", Game.continueMenu.timer.text);
         Assert.False(Game.finishScreen.activeSelf);
         Scenes.Run(1.3f);

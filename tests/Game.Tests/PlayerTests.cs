@@ -100,6 +100,10 @@ public class PlayerTests : GameTest
         Player.isInvincible = true;
         RunUntil(() => spikes.position.x < Player.transform.position.x - 1, 1f);
         Assert.False(Player.isDead);
+        Transform obstacle = Ahead("Obstacle", 1.5f);
+        Player.isInvincible = true;
+        RunUntil(() => obstacle.position.x < Player.transform.position.x - 1, 1f);
+        Assert.False(Game.PlayerHitObstacle);
 
         Game.offScreenDeath = false;
         Player.transform.position = new Vector3(-20, -1, 0);
