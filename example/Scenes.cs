@@ -88,7 +88,7 @@ public static class Scenes
 
     static void BuildIntro()
     {
-        Camera(0);
+        MainCamera();
         GameObject thunderObj = Make("Thunder");
         AudioSource thunderAudio = thunderObj.AddComponent<AudioSource>();
         thunderAudio.clip = Clip("IntroThunder", 3f);
@@ -102,7 +102,7 @@ public static class Scenes
         prefabHolder.SetActive(false);
         prefabs = prefabHolder.transform;
 
-        Make("Light", Camera(-10).transform).AddComponent<Light>();
+        Make("Light", MainCamera().transform).AddComponent<Light>();
 
         GameObject managers = Make("GameManager");
         GameManager game = managers.AddComponent<GameManager>();
@@ -222,10 +222,10 @@ public static class Scenes
         return go;
     }
 
-    static GameObject Camera(float z)
+    static GameObject MainCamera()
     {
         GameObject cam = Make("Main Camera", null, 0, 0, "MainCamera");
-        cam.transform.position = new Vector3(0, 0, z);
+        cam.transform.position = new Vector3(0, 0, -10);
         cam.AddComponent<Camera>();
         Anim(cam, "", "", "");
         return cam;

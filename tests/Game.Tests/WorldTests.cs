@@ -54,7 +54,7 @@ public class WorldTests : GameTest
     }
 
     [Fact]
-    public void ReusedBlocksGetTheirCoinsEnemiesAndOneUpsBack()
+    public void ReusedBlocksGetTheirCoinsAndEnemiesBack()
     {
         StartRun();
         Player.isInvincible = true;
