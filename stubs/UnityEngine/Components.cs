@@ -44,11 +44,11 @@ namespace UnityEngine
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask)
         {
             int count = 0;
-            foreach (BoxCollider2D c in FrameLoop.Colliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0))
+            foreach (Collider2D c in FrameLoop.Colliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0))
             {
-                Vector2 centre = (Vector2)c.transform.position + c.offset;
-                float dx = Math.Max(Math.Abs(point.x - centre.x) - c.size.x / 2, 0);
-                float dy = Math.Max(Math.Abs(point.y - centre.y) - c.size.y / 2, 0);
+                Rect box = FrameLoop.Bounds(c);
+                float dx = Math.Max(Math.Max(box.min.x - point.x, point.x - box.max.x), 0);
+                float dy = Math.Max(Math.Max(box.min.y - point.y, point.y - box.max.y), 0);
                 if (dx * dx + dy * dy <= radius * radius && count < results.Length)
                     results[count++] = c;
             }

@@ -104,7 +104,7 @@ namespace UnityEngine
             }
         }
 
-        static Rect Bounds(Collider2D c)
+        internal static Rect Bounds(Collider2D c)
         {
             var box = (BoxCollider2D)c;
             Vector2 centre = (Vector2)c.transform.position + box.offset;
@@ -141,8 +141,8 @@ namespace UnityEngine
                         now.Add((a, b));
                         if (!touching.Contains((a, b)) && !touching.Contains((b, a)) && !now.Contains((b, a)))
                         {
-                            a.gameObject.SendTrigger(b);
-                            b.gameObject.SendTrigger(a);
+                            a.gameObject.Message("OnTriggerEnter2D", b);
+                            b.gameObject.Message("OnTriggerEnter2D", a);
                         }
                     }
                     else if (b.GetComponent<Rigidbody2D>() == null)
@@ -166,10 +166,10 @@ namespace UnityEngine
             touching = now;
         }
 
-        static void SendTrigger(this GameObject go, Collider2D other)
+        static void Message(this GameObject go, string method, params object[] args)
         {
             foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
-                mb.Send("OnTriggerEnter2D", other);
+                mb.Send(method, args);
         }
 
         // A renderer is seen while its unit square at the object's position meets the main
@@ -189,15 +189,12 @@ namespace UnityEngine
                     continue;
                 r.seen = seen;
                 if (r.gameObject.activeInHierarchy)
-                {
-                    foreach (MonoBehaviour mb in r.gameObject.components.OfType<MonoBehaviour>().ToArray())
-                        mb.Send(seen ? "OnBecameVisible" : "OnBecameInvisible");
-                }
+                    r.gameObject.Message(seen ? "OnBecameVisible" : "OnBecameInvisible");
             }
         }
     }
 
-    struct Rect
+    internal struct Rect
     {
         public Vector2 min, max;
 
