@@ -50,9 +50,10 @@ public class Friend : MonoBehaviour {
     void OnEnable()
     {
         // Cleared on every enable so a companion brought back after falling does not keep old air
-        // time or jump state.
+        // time or jump state, and it follows the player again.
         lastNotGroundedTime = 0;
         jumped = false;
+        followPlayer = true;
     }
 
     void OnTriggerEnter2D(Collider2D other)

@@ -7,12 +7,13 @@ public class ParticlesActivator : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         ps = GetComponentInChildren<ParticleSystem>();
-        // Hides the particle object at start; ShowParticles calls Play without turning it back on.
+        // Hides the particle object at start; ShowParticles turns it back on and plays it.
         ps.gameObject.SetActive(false);
     }
 
     public void ShowParticles()
     {
+        ps.gameObject.SetActive(true);
         ps.Play();
     }
 }

@@ -299,6 +299,7 @@ public class PlayerControl : MonoBehaviour
             // The stop comes first so repeated deaths never run two takeovers.
             if (!useFriend && friendActivated)
             {
+                killed = false;
                 StopCoroutine("TakeOverFriendControl");
                 StartCoroutine("TakeOverFriendControl");
             }
@@ -424,12 +425,11 @@ public class PlayerControl : MonoBehaviour
         if (!isSliding)
         {
             // The wall probe is a third of the ground radius (about 0.067). Touching a wall while
-            // not sliding skips the rest of the step: no gravity, catch-up or animator update.
+            // not sliding skips the catch-up below unless invincible.
             bool isWalled = Physics2D.OverlapCircleNonAlloc(wallHitPos.position, groundCheckRadius / 3, tmpCollider, groundMask) > 0;
             if (isWalled)
             {
                 hitWall = true;
-                return;
             }
         }
 

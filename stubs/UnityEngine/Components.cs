@@ -92,7 +92,8 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
 
-        public void Play() { isPlaying = true; }
+        // An inactive object emits nothing.
+        public void Play() { isPlaying = gameObject.activeInHierarchy; }
 
         public void Stop() { isPlaying = false; }
     }

@@ -109,6 +109,19 @@ public class PlayerTests : GameTest
         Player.transform.position = new Vector3(-20, -1, 0);
         Scenes.Run(FrameLoop.Step);
         Assert.False(Player.isDead);
+
+        // Against a wall in the air, the invincible runner still falls and catches up.
+        Player.isInvincible = true;
+        Player.transform.position = new Vector3(Camera.main.transform.position.x - 5, 3, 0);
+        GameObject wall = new GameObject("Wall") { layer = 8 };
+        wall.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 20);
+        for (int i = 0; i < 5; i++)
+        {
+            wall.transform.position = Player.wallHitPos.position + new Vector3(0.05f, 0, 0);
+            Scenes.Run(FrameLoop.Step);
+        }
+        Assert.True(Player.transform.position.y < 3);
+        Assert.True(Player.transform.position.x > Camera.main.transform.position.x - 5);
     }
 
     [Fact]
@@ -123,6 +136,16 @@ public class PlayerTests : GameTest
         Scenes.Run(1f);
         Assert.Equal(Player.transform.position.x - 1, Player.friend.transform.position.x, 1);
         RunUntil(() => Player.friend.GetComponent<Rigidbody2D>().velocity.y > 1, 2f);
+
+        // A companion that fell away follows again once a new run brings it back.
+        Player.friend.transform.position = new Vector3(-4, -31, 0);
+        Scenes.Run(FrameLoop.Step);
+        Assert.False(Player.friendActivated);
+        Game.StartGame(false);
+        Player.isInvincible = true;
+        RunUntil(() => Player.friend.gameObject.activeSelf, 60f);
+        Scenes.Run(1f);
+        Assert.Equal(Player.transform.position.x - 1, Player.friend.transform.position.x, 1);
 
         Player.OnPlayerDeath();
         RunUntil(() => !Player.friend.gameObject.activeSelf, 2f);
