@@ -15,7 +15,7 @@ public static class Scenes
     public static readonly Dictionary<string, (Button button, Action click)> buttons = new Dictionary<string, (Button, Action)>();
     // The HUD panel, tap to continue, pause menu, continue menu and finish screen.
     public static GameObject[] menus;
-    const int GroundLayer = 8;
+    public const int GroundLayer = 8;
     static Transform prefabs;
 
     // A fresh program: the same seed plays the same run.
@@ -58,8 +58,10 @@ public static class Scenes
         for (int i = 0; i < Mathf.RoundToInt(seconds / FrameLoop.Step); i++)
         {
             FrameLoop.Frame();
+            if (Time.frameCount % 50 != 0)
+                continue;
             LevelManager level = UnityEngine.Object.FindObjectOfType<LevelManager>();
-            if (Time.frameCount % 50 != 0 || level == null)
+            if (level == null)
                 continue;
             foreach (Enemy axe in level.GetComponentsInChildren<Enemy>().Where(e => e.enemyType == Enemy.EnemyType.Hit))
                 axe.SwingAxe();

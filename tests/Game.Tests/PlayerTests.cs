@@ -113,7 +113,7 @@ public class PlayerTests : GameTest
         // Against a wall in the air, the invincible runner still falls and catches up.
         Player.isInvincible = true;
         Player.transform.position = new Vector3(Camera.main.transform.position.x - 5, 3, 0);
-        GameObject wall = new GameObject("Wall") { layer = 8 };
+        GameObject wall = new GameObject("Wall") { layer = Scenes.GroundLayer };
         wall.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 20);
         for (int i = 0; i < 5; i++)
         {
