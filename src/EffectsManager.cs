@@ -27,7 +27,7 @@ public class EffectsManager : MonoBehaviour
         // aspect 16/9 and size 5 the edges are about -8.9 and +8.9.
         ScreenRightEdge = Camera.main.aspect * Camera.main.orthographicSize;
         ScreenLeftEdge = -ScreenRightEdge;
-        activeEffects = new GameObject("ActiveEffects"); ;
+        activeEffects = new GameObject("ActiveEffects");
         inactiveEffects = new GameObject("InactiveEffects");
         activeEffects.transform.parent = transform;
         inactiveEffects.transform.parent = transform;
@@ -50,7 +50,7 @@ public class EffectsManager : MonoBehaviour
             // later hits find an empty pool and only hide the obstacle.
             for (int i = 0; i < 3; i++)
             {
-                GameObject obstEffect = Instantiate(effect) as GameObject;
+                GameObject obstEffect = Instantiate(effect);
                 obstacleEffectsPool.Add(obstEffect);
                 obstEffect.transform.parent = inactiveEffects.transform;
             }

@@ -33,7 +33,7 @@ public class Enemy : MonoBehaviour {
 		if (enemyType == EnemyType.Bomb) {
 			ChangeDirection ();
 		}
-		audioS = GetComponent<AudioSource> () as AudioSource;
+		audioS = GetComponent<AudioSource> ();
 	}
 
 	public void EnemyDone()

@@ -176,7 +176,7 @@ public class Friend : MonoBehaviour {
                 if (timeCounter >= trailTime)
                 {
                     timeCounter = 0;
-                    GameObject trail = Instantiate(fader, new Vector3(transform.position.x, transform.position.y, transform.position.z + 1), transform.rotation) as GameObject;
+                    GameObject trail = Instantiate(fader, new Vector3(transform.position.x, transform.position.y, transform.position.z + 1), transform.rotation);
                     SpriteRenderer trailSprite = trail.GetComponent<SpriteRenderer>();
                     trailSprite.sprite = spriteR.sprite;
                     trail.GetComponent<FaderScriptLevels>().CallSelfDestruction();

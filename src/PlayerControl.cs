@@ -223,7 +223,7 @@ public class PlayerControl : MonoBehaviour
 
     void KillPlayer()
     {
-        Transform particles = (Transform)Instantiate(deathParticles, transform.position, transform.rotation);
+        Transform particles = Instantiate(deathParticles, transform.position, transform.rotation);
         Destroy(particles.gameObject, 2f);
         // Marks a kill so OnPlayerDeath plays the Die sound instead of Fall.
         killed = true;
