@@ -28,11 +28,11 @@ public class IngameHUD : MonoBehaviour {
 	}
 
 	void Update() {
-		bool b = !GameManager.Game.IsPaused && !GameManager.Game.IsGameOver;
+		bool showHUD = !GameManager.Game.IsPaused && !GameManager.Game.IsGameOver;
 
 		// Toggle only on change instead of calling SetActive every frame.
-		if (b != inGameHUDPanel.activeSelf) {
-			inGameHUDPanel.SetActive (b);
+		if (showHUD != inGameHUDPanel.activeSelf) {
+			inGameHUDPanel.SetActive (showHUD);
 		}
 
 		// set score

@@ -36,7 +36,7 @@ public class LevelManager : MonoBehaviour {
     private Vector3 initialCameraPos;
 
     public bool randomNextLevel = true;
-    private int lastMoonLevel = 0;
+    private int layersSinceMoonLevel = 0;
     /// <summary>
     /// Count of random layers before the next moon level; Restart sets it to 3..5 and later cycles
     /// set it to 4..5.
@@ -141,7 +141,7 @@ public class LevelManager : MonoBehaviour {
 			camAnim.enabled = true;
         }
 
-        lastMoonLevel = 0;
+        layersSinceMoonLevel = 0;
         nextMoonLevelAt = Random.Range(3, 6);
 
         fbLeaderboardPosManager.SetStartPositions();
@@ -280,9 +280,9 @@ public class LevelManager : MonoBehaviour {
         if (randomNextLevel)
         {
             // time for moon level
-            if (lastMoonLevel >= nextMoonLevelAt)
+            if (layersSinceMoonLevel >= nextMoonLevelAt)
             {
-                lastMoonLevel = 0;
+                layersSinceMoonLevel = 0;
                 nextMoonLevelAt = Random.Range(4, 6);
                 foreach(SceneryLayer sl in scenery)
                 {
@@ -308,7 +308,7 @@ public class LevelManager : MonoBehaviour {
                 }
 
                 next = layer;
-                lastMoonLevel++;
+                layersSinceMoonLevel++;
             }
         }
 

@@ -48,13 +48,13 @@ public class PickupManager : MonoBehaviour
         // Copy first, since RemoveVisiblePickup removes from visiblePickups and would break the
         // foreach.
         var all = new List<GameObject>();
-        foreach (var cr in visiblePickups)
+        foreach (var pickup in visiblePickups)
         {
-            all.Add(cr);
+            all.Add(pickup);
         }
-        foreach (var cr in all)
+        foreach (var pickup in all)
         {
-            RemoveVisiblePickup(cr);
+            RemoveVisiblePickup(pickup);
         }
     }
 

@@ -481,10 +481,10 @@ public class PlayerControl : MonoBehaviour
             if (timeCounter >= trailTime)
             {
                 timeCounter = 0;
-                GameObject enemyColour = Instantiate(fader, new Vector3(transform.position.x, transform.position.y, transform.position.z + 1), transform.rotation);
-                SpriteRenderer ghostSprite = enemyColour.GetComponent<SpriteRenderer>();
+                GameObject ghost = Instantiate(fader, new Vector3(transform.position.x, transform.position.y, transform.position.z + 1), transform.rotation);
+                SpriteRenderer ghostSprite = ghost.GetComponent<SpriteRenderer>();
                 ghostSprite.sprite = spriteR.sprite;
-                enemyColour.GetComponent<FaderScriptLevels>().CallSelfDestruction();
+                ghost.GetComponent<FaderScriptLevels>().CallSelfDestruction();
             }
 
             anim.SetFloat("ySpeed", rigidBody.velocity.y);
