@@ -104,7 +104,6 @@ public class EffectsManager : MonoBehaviour
     public void UpdateActiveEffects(float moveSpeed)
     {
         float deltaTime = Time.deltaTime;
-        float furthestRightPoint = ScreenLeftEdge;
         List<GameObject> effectsToRemove = new List<GameObject>();
 
 
@@ -120,7 +119,6 @@ public class EffectsManager : MonoBehaviour
             // Treats every effect as 5 units wide, so it is released only once x is more than 5
             // units past the left edge.
             float rightEdge = currPos.x + 5;
-            furthestRightPoint = Mathf.Max(furthestRightPoint, rightEdge);
             bool removeEffect = rightEdge < ScreenLeftEdge;
             if (effect.transform.position.y < -10)
             {

@@ -59,28 +59,25 @@ public class LightningController : MonoBehaviour
 
     void Update()
     {
-        GameObject bolt1 = null;
-        LightningBolt boltComponent = null;
-
         // A request stays pending until the rain is heavy enough. The opening bolt wins over a
         // random one in the same frame.
         if(showFirstLightning && rain.RainIntensity > 0.2f)
         {
-            ActivateLightning(bolt1, boltComponent, true);
+            ActivateLightning(true);
             showFirstLightning = false;
             firstBolt = true;
         }
         else if (showLightning && rain.RainIntensity > 0.2f)
         {
             firstBolt = false;
-            ActivateLightning(bolt1, boltComponent, false);
+            ActivateLightning(false);
             showLightning = false;
         }
 
         // Iterating backwards keeps RemoveAt from skipping entries.
         for (int i = movingBolt.Count - 1; i >= 0; --i)
         {
-            boltComponent = movingBolt[i].GetComponent<LightningBolt>();
+            LightningBolt boltComponent = movingBolt[i].GetComponent<LightningBolt>();
 
             if (boltComponent.IsComplete)
             {
@@ -112,7 +109,7 @@ public class LightningController : MonoBehaviour
         }
     }
 
-    void ActivateLightning(GameObject boltObj, LightningBolt boltComponent, bool firstLightning)
+    void ActivateLightning(bool firstLightning)
     {
         // Equal endpoints are nudged apart; if the random offset is zero, 0.1 on x still separates
         // them.
@@ -132,8 +129,8 @@ public class LightningController : MonoBehaviour
             movingBolt.RemoveAt(i);
         }
 
-        boltObj = Instantiate(BoltPrefab);
-        boltComponent = boltObj.GetComponent<LightningBolt>();
+        GameObject boltObj = Instantiate(BoltPrefab);
+        LightningBolt boltComponent = boltObj.GetComponent<LightningBolt>();
 
         int expansion = Random.Range(-1, 3);
         string layer = "Midground";

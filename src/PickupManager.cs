@@ -69,15 +69,11 @@ public class PickupManager : MonoBehaviour
 
     public void UpdateActivePickups(float moveSpeed)
     {
-        var deltaTime = Time.deltaTime;
-        var maxPosX = ScreenLeftEdge;
         var toRemove = new List<GameObject>();
 
         foreach (var pickup in visiblePickups)
         {
-            var position = pickup.transform.position;
-            var x = position.x;
-            maxPosX = Mathf.Max(maxPosX, x);
+            var x = pickup.transform.position.x;
 
             // A coin counts as gone once its x passes the left edge; removal waits for the second
             // loop so the list is not changed while iterating.

@@ -347,10 +347,8 @@ public class PlayerControl : MonoBehaviour
 
     void CheckForInput()
     {
-        int input = 0;
-
         // Up requests a jump and down a slide, both routed through GameManager.
-        input = (int)Input.GetAxisRaw("Vertical");
+        int input = (int)Input.GetAxisRaw("Vertical");
 
         if (input > 0)
             GameManager.Game.Jump();

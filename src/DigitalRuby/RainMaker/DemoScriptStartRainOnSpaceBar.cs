@@ -6,10 +6,6 @@ namespace DigitalRuby.RainMaker
     {
         public BaseRainScript RainScript;
 
-        public DemoScriptStartRainOnSpaceBar()
-        {
-        }
-
         private void Start()
         {
             // Without a rain script assigned, both Start and Update do nothing.
